@@ -1,4 +1,3 @@
-using Fleck;
 using FluentFTP;
 using Welterel;
 using Newtonsoft.Json;
@@ -82,7 +81,7 @@ namespace Lib {
                             bool is_lan = false;
                             if (lanip != "" && lanname != "") {
                                 try {
-                                    IPEndPoint point = new IPEndPoint(IPAddress.Parse(lanip), 8049);
+                                    IPEndPoint point = new IPEndPoint(IPAddress.Parse(lanip), 8089);
                                     Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                                     socket.Connect(point); //链接
                                     if (Clients.getHostName(lanip) == lanname) {

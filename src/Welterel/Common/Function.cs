@@ -35,7 +35,7 @@ namespace Welterel.Common
                     if (userControl!=null)
                     {
                         Data.Data.window.Add(name,userControl);
-                        MainWindow.form_main.ContentControl.Content = new Frame() { Content = Data.Data.window[name] };
+                        MainWindow.form_main.ContentControl.Content = Data.Data.window[name];
                     }
               
                 }

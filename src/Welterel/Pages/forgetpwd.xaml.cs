@@ -11,6 +11,7 @@ using Panuon.UI.Silver;
 using Welterel.Data;
 using Lib;
 using Welterel.Common;
+using Function = Welterel.Common.Function;
 
 
 namespace Welterel.Pages

@@ -33,7 +33,7 @@ namespace Welterel.Pages
             ThreadPool.QueueUserWorkItem(new WaitCallback(o =>
             {
 
-                byte[] strss = GetImageUrl("http://api.vcode.example/api/user/vcode?t=" + Lib.Tool.GetTimeStamp());
+                byte[] strss = GetImageUrl(Data.server.host + "user/vcode?t=" + Lib.Function.GetTimeStamp());
 
                 MemoryStream ms = new MemoryStream(strss);
                
@@ -52,7 +52,7 @@ namespace Welterel.Pages
             ThreadPool.QueueUserWorkItem(new WaitCallback(o =>
             {
                 
-                byte[] strss = GetImageUrl("http://api.vcode.example/api/user/vcode?t=" +Lib.Tool.GetTimeStamp());
+                byte[] strss = GetImageUrl(Data.server.host + "user/vcode?t=" + Lib.Function.GetTimeStamp());
                
                 MemoryStream ms = new MemoryStream(strss);
                 
