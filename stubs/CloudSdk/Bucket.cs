@@ -28,8 +28,9 @@ namespace CloudSdk
 
         public static string ObjectPath(string bucket, string key)
         {
-            string path = Path.GetFullPath(Path.Combine(Folder(bucket), key));
-            if (!path.StartsWith(Folder(bucket) + Path.DirectorySeparatorChar))
+            string folder = Folder(bucket);
+            string path = Path.GetFullPath(Path.Combine(folder, key));
+            if (!path.StartsWith(folder + Path.DirectorySeparatorChar))
             {
                 throw new ArgumentException("invalid object key: " + key);
             }
