@@ -75,7 +75,7 @@ namespace Lib
                 putPolicy.Scope = bucket;
                 putPolicy.SetExpires(3600);
 
-                putPolicy.DeleteAfterDays = 1;
+                putPolicy.DeleteAfterDays = null;//不自动删除
                 string jstr = putPolicy.ToJsonString();
                 string token = Auth.CreateUploadToken(mac, jstr);
 
@@ -259,36 +259,40 @@ namespace Lib
                 {
                     // 上传增加进度条。
                     var putObjectRequest = new Aliyun.OSS.PutObjectRequest(bucketName, key, fs);
+                    Action done = null;
                     putObjectRequest.StreamTransferProgress += (sender, args) =>
                     {
                         double fp = args.TransferredBytes * 100 / args.TotalBytes;
                         if (fp == 100)
                         {
-                            MainWindow.form_main.Status_Text("上传完成", Colors.Green);
-                            var cus = new Customer();
-                            var cu = new Data.cloud_file();
-                            cu.file = key;
-                            cu.full = localfile;
-                            cu.has = Function.getStr(false, 8);
-                            cu.types = Data.server.cloud_name;
-                            System.IO.FileInfo f = new System.IO.FileInfo(localfile);
-                            cu.size = Tool.GetFileSize(f.Length);
-                            cus.has = cu.has;
-                            cus.filename = cu.file;
-                            cus.size = cu.size;
-                            cus.info = cu;
-                            cus.types = Data.server.cloud_name;
-                            cus.update = DateTime.Now.ToString("yyyy-MM-dd HH:mm"); ;
-                            form_main.Dispatcher.Invoke(delegate
+                            done = delegate
                             {
-                                custdata.Add(cus);
-                            });
-                            form_main.Dispatcher.Invoke(delegate
-                            {
-                                form_main.null_image.Visibility = Visibility.Hidden;
-                                form_main.DG1.Visibility = Visibility.Visible;
-                            });
-                            PushCloud(cu.file, Data.server.CLOUD_LINK + "/" + cu.file, cus.size, "阿里云", localfile);
+                                MainWindow.form_main.Status_Text("上传完成", Colors.Green);
+                                var cus = new Customer();
+                                var cu = new Data.cloud_file();
+                                cu.file = key;
+                                cu.full = localfile;
+                                cu.has = Function.getStr(false, 8);
+                                cu.types = Data.server.cloud_name;
+                                System.IO.FileInfo f = new System.IO.FileInfo(localfile);
+                                cu.size = Tool.GetFileSize(f.Length);
+                                cus.has = cu.has;
+                                cus.filename = cu.file;
+                                cus.size = cu.size;
+                                cus.info = cu;
+                                cus.types = Data.server.cloud_name;
+                                cus.update = DateTime.Now.ToString("yyyy-MM-dd HH:mm"); ;
+                                form_main.Dispatcher.Invoke(delegate
+                                {
+                                    custdata.Add(cus);
+                                });
+                                form_main.Dispatcher.Invoke(delegate
+                                {
+                                    form_main.null_image.Visibility = Visibility.Hidden;
+                                    form_main.DG1.Visibility = Visibility.Visible;
+                                });
+                                PushCloud(cu.file, Data.server.CLOUD_LINK + "/" + cu.file, cus.size, "阿里云", localfile);
+                            };
 
 
                         }
@@ -299,6 +303,7 @@ namespace Lib
                         Console.WriteLine("ProgressCallback - Progress: {0}%, TotalBytes:{1}, TransferredBytes:{2} ", fp, args.TotalBytes, args.TransferredBytes);
                     };
                     client.PutObject(putObjectRequest);
+                    done?.Invoke();
 
 
                 }
@@ -340,6 +345,7 @@ namespace Lib
                 // 设置单次上传的大小。
                 var partSize = 1024 * 1024 * 8;//8M
 
+                Action done = null;
                 var uploadObjectRequest = new UploadObjectRequest(bucketName, key, localfile)
                 {
                     PartSize = partSize,
@@ -352,31 +358,34 @@ namespace Lib
                     double fp = args.TransferredBytes * 100.0 / args.TotalBytes;
                     if (fp == 100)
                     {
-                        MainWindow.form_main.Status_Text("上传完成", Colors.Green);
-                        var cus = new Customer();
-                        var cu = new Data.cloud_file();
-                        cu.file = key;
-                        cu.full = localfile;
-                        cu.has = Function.getStr(false, 8);
-                        cu.types = Data.server.cloud_name;
-                        System.IO.FileInfo f = new System.IO.FileInfo(localfile);
-                        cu.size = Tool.GetFileSize(f.Length);
-                        cus.has = cu.has;
-                        cus.filename = cu.file;
-                        cus.size = cu.size;
-                        cus.info = cu;
-                        cus.types = Data.server.cloud_name;
-                        cus.update = DateTime.Now.ToString("yyyy-MM-dd HH:mm"); ;
-                        form_main.Dispatcher.Invoke(delegate
+                        done = delegate
                         {
-                            custdata.Add(cus);
-                        });
-                        form_main.Dispatcher.Invoke(delegate
-                        {
-                            form_main.null_image.Visibility = Visibility.Hidden;
-                            form_main.DG1.Visibility = Visibility.Visible;
-                        });
-                        PushCloud(cu.file, Data.server.CLOUD_LINK + "/" + cu.file, cus.size, "阿里云", localfile);
+                            MainWindow.form_main.Status_Text("上传完成", Colors.Green);
+                            var cus = new Customer();
+                            var cu = new Data.cloud_file();
+                            cu.file = key;
+                            cu.full = localfile;
+                            cu.has = Function.getStr(false, 8);
+                            cu.types = Data.server.cloud_name;
+                            System.IO.FileInfo f = new System.IO.FileInfo(localfile);
+                            cu.size = Tool.GetFileSize(f.Length);
+                            cus.has = cu.has;
+                            cus.filename = cu.file;
+                            cus.size = cu.size;
+                            cus.info = cu;
+                            cus.types = Data.server.cloud_name;
+                            cus.update = DateTime.Now.ToString("yyyy-MM-dd HH:mm"); ;
+                            form_main.Dispatcher.Invoke(delegate
+                            {
+                                custdata.Add(cus);
+                            });
+                            form_main.Dispatcher.Invoke(delegate
+                            {
+                                form_main.null_image.Visibility = Visibility.Hidden;
+                                form_main.DG1.Visibility = Visibility.Visible;
+                            });
+                            PushCloud(cu.file, Data.server.CLOUD_LINK + "/" + cu.file, cus.size, "阿里云", localfile);
+                        };
 
 
                     }
@@ -387,6 +396,7 @@ namespace Lib
                     Console.WriteLine("ProgressCallback - Progress: {0}%, TotalBytes:{1}, TransferredBytes:{2} ", fp, args.TotalBytes, args.TransferredBytes);
                 };
                 client.ResumableUploadObject(uploadObjectRequest);
+                done?.Invoke();
                 Console.WriteLine("Resumable upload object:{0} succeeded", key);
             }
             catch (OssException ex)
@@ -447,6 +457,7 @@ namespace Lib
             try
             {
                 var putObjectRequest = new COSXML.Model.Object.PutObjectRequest(Data.server.CLOUD_Bucket, key, localfile);
+                Action done = null;
                 putObjectRequest.SetSign(TimeUtils.GetCurrentTime(TimeUnit.SECONDS), 1600);//1600代表1600秒
 
                 //设置进度回调
@@ -455,31 +466,34 @@ namespace Lib
                     double percent = (double)(completed * 100) / total;
                     if (percent == 100)
                     {
-                        MainWindow.form_main.Status_Text("上传完成", Colors.Green);
-                        var cus = new Customer();
-                        var cu = new Data.cloud_file();
-                        cu.file = key;
-                        cu.full = localfile;
-                        cu.has = Function.getStr(false, 8);
-                        cu.types = Data.server.cloud_name;
-                        System.IO.FileInfo f = new System.IO.FileInfo(localfile);
-                        cu.size = Tool.GetFileSize(f.Length);
-                        cus.has = cu.has;
-                        cus.filename = cu.file;
-                        cus.size = cu.size;
-                        cus.info = cu;
-                        cus.types = Data.server.cloud_name;
-                        cus.update = DateTime.Now.ToString("yyyy-MM-dd HH:mm"); ;
-                        form_main.Dispatcher.Invoke(delegate
+                        done = delegate
                         {
-                            custdata.Add(cus);
-                        });
-                        form_main.Dispatcher.Invoke(delegate
-                        {
-                            form_main.null_image.Visibility = Visibility.Hidden;
-                            form_main.DG1.Visibility = Visibility.Visible;
-                        });
-                        PushCloud(cu.file, Data.server.CLOUD_LINK + "/" + cu.file, cus.size, "腾讯云", localfile);
+                            MainWindow.form_main.Status_Text("上传完成", Colors.Green);
+                            var cus = new Customer();
+                            var cu = new Data.cloud_file();
+                            cu.file = key;
+                            cu.full = localfile;
+                            cu.has = Function.getStr(false, 8);
+                            cu.types = Data.server.cloud_name;
+                            System.IO.FileInfo f = new System.IO.FileInfo(localfile);
+                            cu.size = Tool.GetFileSize(f.Length);
+                            cus.has = cu.has;
+                            cus.filename = cu.file;
+                            cus.size = cu.size;
+                            cus.info = cu;
+                            cus.types = Data.server.cloud_name;
+                            cus.update = DateTime.Now.ToString("yyyy-MM-dd HH:mm"); ;
+                            form_main.Dispatcher.Invoke(delegate
+                            {
+                                custdata.Add(cus);
+                            });
+                            form_main.Dispatcher.Invoke(delegate
+                            {
+                                form_main.null_image.Visibility = Visibility.Hidden;
+                                form_main.DG1.Visibility = Visibility.Visible;
+                            });
+                            PushCloud(cu.file, Data.server.CLOUD_LINK + "/" + cu.file, cus.size, "腾讯云", localfile);
+                        };
 
 
                     }
@@ -490,6 +504,7 @@ namespace Lib
                     Console.WriteLine(string.Format("progress = {0:##.##}%", percent));
                 });
                 var result = cosXml.PutObject(putObjectRequest);
+                done?.Invoke();
                 Console.WriteLine(result.eTag);
             }
             catch (CosClientException clientEx)
@@ -608,8 +623,9 @@ namespace Lib
                             MainWindow.form_main.Status_Text("FTP:连接主机失败", Colors.Orange);
                         }
                     }
+                    Action done = null;
                     bool is_run = false;
-                    client.UploadFile(localfile, Data.CloudInfo.f_path + key, FtpRemoteExists.Overwrite, true, FtpVerify.Retry, delegate (FtpProgress progress)
+                    FtpStatus status = client.UploadFile(localfile, Data.CloudInfo.f_path + key, FtpRemoteExists.Overwrite, true, FtpVerify.Retry, delegate (FtpProgress progress)
                     {
                         Console.WriteLine("进度：" + progress.Progress);
 
@@ -620,38 +636,45 @@ namespace Lib
                                 return;
                             }
                             is_run = true;
-                            MainWindow.form_main.Status_Text("上传完成", Colors.Green);
-                            var cus = new Customer();
-                            var cu = new Data.cloud_file();
-                            cu.file = key;
-                            cu.full = localfile;
-                            cu.has = Function.getStr(false, 8);
-                            cu.types = Data.server.cloud_name;
-                            System.IO.FileInfo f = new System.IO.FileInfo(localfile);
-                            cu.size = Tool.GetFileSize(f.Length);
-                            cus.has = cu.has;
-                            cus.filename = cu.file;
-                            cus.size = cu.size;
-                            cus.info = cu;
-                            cus.types = Data.server.cloud_name;
-                            cus.update = DateTime.Now.ToString("yyyy-MM-dd HH:mm"); ;
-                            form_main.Dispatcher.Invoke(delegate
+                            done = delegate
                             {
-                                custdata.Add(cus);
-                            });
-                            form_main.Dispatcher.Invoke(delegate
-                            {
-                                form_main.null_image.Visibility = Visibility.Hidden;
-                                form_main.DG1.Visibility = Visibility.Visible;
-                            });
+                                MainWindow.form_main.Status_Text("上传完成", Colors.Green);
+                                var cus = new Customer();
+                                var cu = new Data.cloud_file();
+                                cu.file = key;
+                                cu.full = localfile;
+                                cu.has = Function.getStr(false, 8);
+                                cu.types = Data.server.cloud_name;
+                                System.IO.FileInfo f = new System.IO.FileInfo(localfile);
+                                cu.size = Tool.GetFileSize(f.Length);
+                                cus.has = cu.has;
+                                cus.filename = cu.file;
+                                cus.size = cu.size;
+                                cus.info = cu;
+                                cus.types = Data.server.cloud_name;
+                                cus.update = DateTime.Now.ToString("yyyy-MM-dd HH:mm"); ;
+                                form_main.Dispatcher.Invoke(delegate
+                                {
+                                    custdata.Add(cus);
+                                });
+                                form_main.Dispatcher.Invoke(delegate
+                                {
+                                    form_main.null_image.Visibility = Visibility.Hidden;
+                                    form_main.DG1.Visibility = Visibility.Visible;
+                                });
 
-                            PushCloud(cu.file, Data.server.CLOUD_LINK + "/" + cu.file, cus.size, "FTP", localfile);
+                                PushCloud(cu.file, Data.server.CLOUD_LINK + "/" + cu.file, cus.size, "FTP", localfile);
+                            };
                         }
                         else
                         {
                             MainWindow.form_main.Status_Text("上传中：" + progress.Progress.ToString("f2") + "%", Colors.Orange);
                         }
                     }); //接口如果报错请更新FluentFTP插件
+                    if (status == FtpStatus.Success)
+                    {
+                        done?.Invoke();
+                    }
 
                 }
             }

@@ -44,9 +44,10 @@ namespace Lib {
                             string localFilePath = savefiledialog.FileName.ToString(); //获得文件保存路径
                             Pages.download.form_main.Dispatcher.Invoke(() => {
                                 finfo.fullpath = localFilePath;
-                                Pages.download.custdata.Add(new Pages.download.Customer { filename = finfo.filename, speed="0KB/S", provalue=0 , provmax = 100,status1 = "取消",status2=true ,icon1 ="&#xf057;",FileItem=finfo,Id = Pages.download.custdata.Count + 1 });
+                                int id = ++Pages.download.last_id;
+                                Pages.download.custdata.Add(new Pages.download.Customer { filename = finfo.filename, speed="0KB/S", provalue=0 , provmax = 100,status1 = "取消",status2=true ,icon1 ="&#xf057;",FileItem=finfo,Id = id });
                                 ThreadPool.QueueUserWorkItem((o) => {
-                                    DownloadFile(Pages.download.custdata.Count, finfo.url, localFilePath);
+                                    DownloadFile(id, finfo.url, localFilePath);
                                 });
                             });
 
@@ -119,9 +120,10 @@ namespace Lib {
                                     string localFilePath = savefiledialog.FileName.ToString(); //获得文件保存路径
                                     Pages.download.form_main.Dispatcher.Invoke(() => {
                                         finfo.fullpath = localFilePath;
-                                        Pages.download.custdata.Add(new Pages.download.Customer { filename = finfo.filename, speed = "0KB/S", provalue = 0, provmax = 100, status1 = "取消", status2 = true, icon1 = "&#xf057;", FileItem = finfo, Id = Pages.download.custdata.Count + 1 });
+                                        int id = ++Pages.download.last_id;
+                                        Pages.download.custdata.Add(new Pages.download.Customer { filename = finfo.filename, speed = "0KB/S", provalue = 0, provmax = 100, status1 = "取消", status2 = true, icon1 = "&#xf057;", FileItem = finfo, Id = id });
                                         ThreadPool.QueueUserWorkItem((o) => {
-                                            DownloadFile(Pages.download.custdata.Count, url, localFilePath);
+                                            DownloadFile(id, url, localFilePath);
                                 });
                                     });
 
@@ -398,6 +400,7 @@ namespace Lib {
         public static void DownloadFile(int id,string URL,string filename) {
             Console.WriteLine("开始下载，Id:" + id.ToString());
             try {
+                Pages.download.Customer row = Pages.download.form_main.Dispatcher.Invoke(() => Pages.download.custdata.First(c => c.Id == id));
                 long downlength = 0;
                 long lastlength = 0;
                 int totalseconds = 0;
@@ -405,7 +408,7 @@ namespace Lib {
                 HttpWebResponse myrp = (HttpWebResponse)Myrq.GetResponse();
                 long totalBytes = myrp.ContentLength; 
                 Pages.download.form_main.Dispatcher.Invoke(() => {
-                    Pages.download.custdata[id - 1].provmax = (int)totalBytes;
+                    row.provmax = (int)totalBytes;
                     Pages.download.form_main.DownloadGrid.Items.Refresh();
                 });
                 Stream st = myrp.GetResponseStream();
@@ -415,7 +418,7 @@ namespace Lib {
                 int osize = st.Read(by, 0, (int)by.Length);
                 System.Timers.Timer timer1 = new System.Timers.Timer();
                 timer1.Elapsed += new ElapsedEventHandler((obj, eventArg) => {
-                    if (!Pages.download.custdata[id - 1].status2)
+                    if (!row.status2)
                     {
                         timer1.Stop();
                         timer1.Dispose();
@@ -424,7 +427,7 @@ namespace Lib {
                     lastlength = downlength;
                     Console.WriteLine("计算："+ speedstr);
                     Pages.download.form_main.Dispatcher.Invoke(() => {
-                        Pages.download.custdata[id - 1].speed = speedstr;
+                        row.speed = speedstr;
                         Pages.download.form_main.DownloadGrid.Items.Refresh();
                     });
                     totalseconds++;
@@ -434,7 +437,7 @@ namespace Lib {
                 timer1.Start();
                 while (osize > 0)
                 {
-                    if (!Pages.download.custdata[id - 1].status2)
+                    if (!row.status2)
                     {
                         //退出
                         try
@@ -443,7 +446,7 @@ namespace Lib {
                             timer1.Dispose();
                             Pages.download.form_main.Dispatcher.Invoke(()=> {
                                 Console.WriteLine("刷新数据");
-                                Pages.download.custdata.Remove(Pages.download.custdata[id - 1]);
+                                Pages.download.custdata.Remove(row);
                                 Pages.download.form_main.DownloadGrid.Items.Refresh();
                             });
                         } catch (Exception e) {
@@ -455,9 +458,9 @@ namespace Lib {
                     downlength = totalDownloadedByte;
                     so.Write(by, 0, osize);
                     Pages.download.form_main.Dispatcher.Invoke(() => {
-                        Pages.download.custdata[id - 1].provalue = (int)totalDownloadedByte;
+                        row.provalue = (int)totalDownloadedByte;
                     });
-                    if (Pages.download.custdata[id - 1].provalue == Pages.download.custdata[id - 1].provmax) {
+                    if (row.provalue == row.provmax) {
                         Console.WriteLine("下载完成");
                         timer1.Stop();
                         timer1.Dispose();
@@ -465,9 +468,9 @@ namespace Lib {
                             if (totalseconds < 1) {
                                 totalseconds = 1;
                             }
-                            Pages.download.custdata[id - 1].speed = (totalDownloadedByte / (1024 * totalseconds)).ToString() + "KB/s";
-                            Pages.download.custdata[id - 1].status1 = "目录";
-                            Pages.download.custdata[id - 1].icon1 = "&#xf07b;";
+                            row.speed = (totalDownloadedByte / (1024 * totalseconds)).ToString() + "KB/s";
+                            row.status1 = "目录";
+                            row.icon1 = "&#xf07b;";
                             Pages.download.form_main.DownloadGrid.Items.Refresh();
                             DateTime datetimes = DateTime.Now;
                             Notice.Show("您有新的下载任务已经完成!\r\n北京时间：" + datetimes.ToLongDateString().ToString() + " " + datetimes.ToShortTimeString().ToString(), "极流提示", 3, MessageBoxIcon.Success);

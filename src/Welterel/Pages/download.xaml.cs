@@ -3,6 +3,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -16,6 +17,7 @@ namespace Welterel.Pages
         public static download form_main;
 
         public static ObservableCollection<Customer> custdata = new ObservableCollection<Customer>();
+        public static int last_id = 0;
         public download()
         {
             InitializeComponent();
@@ -44,7 +46,7 @@ namespace Welterel.Pages
                 {
                     int id = int.Parse(btn.MinHeight.ToString());
                     Console.WriteLine("取消下载,Id:" + id.ToString());
-                    custdata[id - 1].status2 = false;
+                    custdata.First(c => c.Id == id).status2 = false;
                 }
                 catch (Exception e1)
                 {

@@ -82,11 +82,12 @@ namespace Welterel.Pages
             file_Item.filename = filenames;
 
 
-                custdata.Add(new Customer() { filename=filenames,speed="0KB/S",provalue=0,provmax=100,status1="取消",status2=true,icon1="&#xf057;",FileItem= file_Item, Id = custdata.Count + 1 });
+                int id = ++last_id;
+                custdata.Add(new Customer() { filename=filenames,speed="0KB/S",provalue=0,provmax=100,status1="取消",status2=true,icon1="&#xf057;",FileItem= file_Item, Id = id });
 
                 ThreadPool.QueueUserWorkItem(new WaitCallback(o => { 
                 
-                Lib.Function.DownloadFile(custdata.Count, urls, download_path);
+                Lib.Function.DownloadFile(id, urls, download_path);
 
 
                 }));
