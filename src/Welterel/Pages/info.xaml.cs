@@ -299,7 +299,20 @@ namespace Welterel.Pages
                 if (result != "")
                 {
                     result = Lib.Tool.DesDecrypt(result, Lib.Tool.GetKeyMd5Hash(Lib.Function.keys));
-                    JObject json = (JObject)JsonConvert.DeserializeObject(Lib.Tool.Base64Decode(result));
+                    JObject json = null;
+                    try
+                    {
+                        json = (JObject)JsonConvert.DeserializeObject(Lib.Tool.Base64Decode(result));
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine("修改密码结果解析失败：" + ex.Message);
+                    }
+                    if (json == null)
+                    {
+                        MainWindow.form_main.ShowBox("服务器暂无反馈", DefaultButton.YesOK, MessageBoxIcon.Error);
+                        return;
+                    }
                     if (json["code"].ToString() != "0")
                     {
                         MainWindow.form_main.Dispatcher.Invoke(() =>

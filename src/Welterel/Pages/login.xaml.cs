@@ -90,7 +90,20 @@ namespace Welterel.Pages
                     if (code != "")
                     {
                         code = Tool.DesDecrypt(code, Tool.GetKeyMd5Hash(Lib.Function.keys));
-                        JObject info = (JObject)JsonConvert.DeserializeObject(Tool.Base64Decode(code));
+                        JObject info = null;
+                        try
+                        {
+                            info = (JObject)JsonConvert.DeserializeObject(Tool.Base64Decode(code));
+                        }
+                        catch (System.Exception ex)
+                        {
+                            System.Console.WriteLine("登录结果解析失败：" + ex.Message);
+                        }
+                        if (info == null)
+                        {
+                            MainWindow.form_main.ShowBox("服务器暂无反馈", Panuon.UI.Silver.DefaultButton.Yes1, Panuon.UI.Silver.MessageBoxIcon.Error);
+                            return;
+                        }
 
 
 

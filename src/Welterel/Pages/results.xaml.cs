@@ -47,7 +47,15 @@ namespace Welterel.Pages
                 Button obj = (Button)sender;
                 Data.file_item infos = (Data.file_item)obj.Tag;
                 Thread thread = new Thread(() => {
-                    Function.send_downinfo(infos);
+                    try
+                    {
+                        Function.send_downinfo(infos);
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine("下载异常：" + ex.Message);
+                        MainWindow.form_main.Status_Text("获取下载源失败", System.Windows.Media.Colors.Red);
+                    }
                 })
                 {
                     
@@ -79,76 +87,84 @@ namespace Welterel.Pages
                         if (sizeValue <= 50)
                         {
                             ThreadPool.QueueUserWorkItem(new WaitCallback((object o) => {
-                                if (infos.id != "" && infos.id != null)
+                                try
                                 {
-                                    MainWindow.form_main.Status_Text("请求创建中...", System.Windows.Media.Colors.Orange);
-                                    int id = int.Parse(infos.id) + 1024;
-                                    int u = int.Parse(Data.User.userid) + 1024;
-                                    string url = Data.server.host + "index/create_download?qs=" + Tool.Base64Encode(Tool.Base64Encode(id.ToString()))
-                                        + "&u=" + Tool.Base64Encode(Tool.Base64Encode(u.ToString()));
-                                    Console.WriteLine("url:" + url);
-                                    string text = Tool.Get(url);
-                                    Console.WriteLine("请求结果：" + text);
-                                    if (text != "")
+                                    if (infos.id != "" && infos.id != null)
                                     {
-                                        MainWindow.form_main.Status_Text("正在处理结果...", System.Windows.Media.Colors.Orange);
-                                        text = Tool.DesDecrypt(text, Tool.GetKeyMd5Hash(Function.keys));
-                                        Console.WriteLine("解密信息："+text);
-                                        JObject info = (JObject)JsonConvert.DeserializeObject(Tool.Base64Decode(text));
-                                        if (info.Count > 0)
+                                        MainWindow.form_main.Status_Text("请求创建中...", System.Windows.Media.Colors.Orange);
+                                        int id = int.Parse(infos.id) + 1024;
+                                        int u = int.Parse(Data.User.userid) + 1024;
+                                        string url = Data.server.host + "index/create_download?qs=" + Tool.Base64Encode(Tool.Base64Encode(id.ToString()))
+                                            + "&u=" + Tool.Base64Encode(Tool.Base64Encode(u.ToString()));
+                                        Console.WriteLine("url:" + url);
+                                        string text = Tool.Get(url);
+                                        Console.WriteLine("请求结果：" + text);
+                                        if (text != "")
                                         {
-                                            if (info["url"].ToString() == "")
+                                            MainWindow.form_main.Status_Text("正在处理结果...", System.Windows.Media.Colors.Orange);
+                                            text = Tool.DesDecrypt(text, Tool.GetKeyMd5Hash(Function.keys));
+                                            Console.WriteLine("解密信息："+text);
+                                            JObject info = (JObject)JsonConvert.DeserializeObject(Tool.Base64Decode(text));
+                                            if (info.Count > 0)
                                             {
-                                                MainWindow.form_main.Status_Text("获取下载源失败", System.Windows.Media.Colors.Red);
-                                                MainWindow.form_main.ShowBox("获取下载源失败!", DefaultButton.Yes1, Panuon.UI.Silver.MessageBoxIcon.Warning);
-                                                return;
-                                            }
-                                            url = "http://" + info["url"]?.ToString() + "." + Data.server.route + ":" + Data.server.route_port + "/?qs=" + info["md5"]?.ToString();
-
-                                            Console.WriteLine("请求的地址：" + url);
-                                            MainWindow.form_main.Status_Text("处理观看地址中...", System.Windows.Media.Colors.Orange);
-                                            text = Tool.Get(Data.server.host+"index/createlink?url="+ WebUtility.UrlEncode(url) + "&token=" + Data.server.token);
-                                            if (text != "")
-                                            {
-                                                text = Tool.DesDecrypt(text, Tool.GetKeyMd5Hash(Function.keys));
-                                                Console.WriteLine("解密信息：" + text);
-                                                info = (JObject)JsonConvert.DeserializeObject(Tool.Base64Decode(text));
-                                                if (info.Count > 0)
+                                                if (info["url"].ToString() == "")
                                                 {
-                                                    if (info["code"].ToString() != "0")
-                                                    {
-                                                        MainWindow.form_main.Status_Text("观看地址创建成功", System.Windows.Media.Colors.Green);
-                                                        string surl = info["url"].ToString();
-                                                        
-                                                        
-                                                        MainWindow.form_main.Dispatcher.Invoke(() => { 
-                                                            share_link showbox = new share_link();
-                                                            showbox.set_url(surl);
-                                                            showbox.Owner = MainWindow.form_main;
-                                                            showbox.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                                                            showbox.sharetext = "观看地址：";
-                                                            showbox.Title = "观看地址";
-                                                            showbox.ShowDialog();
-                                                        });
-                                                    }
-                                                    else
-                                                    {
-                                                        MainWindow.form_main.Status_Text(info["msg"].ToString(), System.Windows.Media.Colors.Red);
-                                                    }
+                                                    MainWindow.form_main.Status_Text("获取下载源失败", System.Windows.Media.Colors.Red);
+                                                    MainWindow.form_main.ShowBox("获取下载源失败!", DefaultButton.Yes1, Panuon.UI.Silver.MessageBoxIcon.Warning);
+                                                    return;
                                                 }
+                                                url = "http://" + info["url"]?.ToString() + "." + Data.server.route + ":" + Data.server.route_port + "/?qs=" + info["md5"]?.ToString();
 
+                                                Console.WriteLine("请求的地址：" + url);
+                                                MainWindow.form_main.Status_Text("处理观看地址中...", System.Windows.Media.Colors.Orange);
+                                                text = Tool.Get(Data.server.host+"index/createlink?url="+ WebUtility.UrlEncode(url) + "&token=" + Data.server.token);
+                                                if (text != "")
+                                                {
+                                                    text = Tool.DesDecrypt(text, Tool.GetKeyMd5Hash(Function.keys));
+                                                    Console.WriteLine("解密信息：" + text);
+                                                    info = (JObject)JsonConvert.DeserializeObject(Tool.Base64Decode(text));
+                                                    if (info.Count > 0)
+                                                    {
+                                                        if (info["code"].ToString() != "0")
+                                                        {
+                                                            MainWindow.form_main.Status_Text("观看地址创建成功", System.Windows.Media.Colors.Green);
+                                                            string surl = info["url"].ToString();
+                                                        
+                                                        
+                                                            MainWindow.form_main.Dispatcher.Invoke(() => { 
+                                                                share_link showbox = new share_link();
+                                                                showbox.set_url(surl);
+                                                                showbox.Owner = MainWindow.form_main;
+                                                                showbox.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                                                                showbox.sharetext = "观看地址：";
+                                                                showbox.Title = "观看地址";
+                                                                showbox.ShowDialog();
+                                                            });
+                                                        }
+                                                        else
+                                                        {
+                                                            MainWindow.form_main.Status_Text(info["msg"].ToString(), System.Windows.Media.Colors.Red);
+                                                        }
+                                                    }
+
+                                                }
+                                                else
+                                                {
+                                                    MainWindow.form_main.Status_Text("生成观看地址失败", System.Windows.Media.Colors.Red);
+                                                    MainWindow.form_main.ShowBox("抱歉,生成观看地址失败!", DefaultButton.Yes1, Panuon.UI.Silver.MessageBoxIcon.Info);
+                                                }
                                             }
                                             else
                                             {
-                                                MainWindow.form_main.Status_Text("生成观看地址失败", System.Windows.Media.Colors.Red);
-                                                MainWindow.form_main.ShowBox("抱歉,生成观看地址失败!", DefaultButton.Yes1, Panuon.UI.Silver.MessageBoxIcon.Info);
+                                                MainWindow.form_main.Status_Text("处理失败", System.Windows.Media.Colors.Red);
                                             }
                                         }
-                                        else
-                                        {
-                                            MainWindow.form_main.Status_Text("处理失败", System.Windows.Media.Colors.Red);
-                                        }
                                     }
+                                }
+                                catch (Exception ex)
+                                {
+                                    Console.WriteLine("观看处理异常：" + ex.Message);
+                                    MainWindow.form_main.Status_Text("处理失败", System.Windows.Media.Colors.Red);
                                 }
                             }));
                         }
