@@ -14,7 +14,7 @@ namespace misaria
         //数据库
         static SQLiteConnection conn = null;
         
-        public static bool Open2()
+        public static bool Open()
         {
             bool isok = false;
             if (File.Exists(model.path))
@@ -36,7 +36,7 @@ namespace misaria
         }
         public static void ExecuteQuery(string sql)
         {
-            if (!Open2())
+            if (!Open())
             {
                 return;
             }
@@ -63,7 +63,7 @@ namespace misaria
         /// <param name="password"></param>
         public static void add_share(string cloudid, string path, string password)
         {
-            if (!Open2())
+            if (!Open())
             {
                 return;
             }
@@ -80,7 +80,7 @@ namespace misaria
         /// <param name="path"></param>
         public static void remove_share(string path)
         {
-            if (!Open2())
+            if (!Open())
             {
                 return;
             }
@@ -94,7 +94,7 @@ namespace misaria
         /// </summary>
         public static void remove_share_all()
         {
-            if (!Open2())
+            if (!Open())
             {
                 return;
             }
@@ -109,7 +109,7 @@ namespace misaria
         /// <param name="password"></param>
         public static void update_share_password(string path, string password)
         {
-            if (!Open2())
+            if (!Open())
             {
                 return;
             }
@@ -126,7 +126,7 @@ namespace misaria
         /// <returns></returns>
         public static string find_share_password(string path)
         {
-            if (!Open2())
+            if (!Open())
             {
                 return "";
             }
@@ -159,31 +159,31 @@ namespace misaria
         /// <returns></returns>
         public static Dictionary<string,string> find_user()
         {
-            if (!Open2())
+            if (!Open())
             {
                 return null;
             }
             SQLiteCommand Command = conn.CreateCommand();
             Command.CommandText = "select * from db_user limit 1";
             var reader = Command.ExecuteReader();
-            Dictionary<string, string> cloud = new Dictionary<string, string>();
+            Dictionary<string, string> user = new Dictionary<string, string>();
             while (reader.Read())
             {
                 for (var i = 0; i < reader.FieldCount; i++)
                 {
                     if (i == 0)
                     {
-                        cloud["username"] = reader[i] + "";
+                        user["username"] = reader[i] + "";
                     }
                     else
                     {
-                        cloud["password"] = reader[i] + "";
+                        user["password"] = reader[i] + "";
                     }
                 }
             }
 
             reader.Close();
-            return cloud;
+            return user;
         }
         /// <summary>
         /// 添加登录账号
@@ -192,7 +192,7 @@ namespace misaria
         /// <param name="password"></param>
         public static void add_user(string username,string password)
         {
-            if (!Open2())
+            if (!Open())
             {
                 return;
             }
@@ -209,7 +209,7 @@ namespace misaria
         /// <param name="password"></param>
         public static void update_user_password(string username, string password)
         {
-            if (!Open2())
+            if (!Open())
             {
                 return;
             }
@@ -226,7 +226,7 @@ namespace misaria
         /// <returns></returns>
         public static string find_token(string token)
         {
-            if (!Open2())
+            if (!Open())
             {
                 return "";
             }
@@ -258,7 +258,7 @@ namespace misaria
         /// <param name="check_time"></param>
         public static void add_token(string token,string add_time,string check_time="")
         {
-            if (!Open2())
+            if (!Open())
             {
                 return;
             }
@@ -276,7 +276,7 @@ namespace misaria
         /// <param name="check_time"></param>
         public static void update_token(string token,string check_time)
         {
-            if (!Open2())
+            if (!Open())
             {
                 return;
             }
