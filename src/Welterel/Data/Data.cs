@@ -34,7 +34,7 @@ namespace Welterel.Data
         public static string sub = "";
         public static string token = "";
         public static string pc_id = "";
-        public static string heads = "";
+        public static string cookies = "";
         public static string sms_phone = "";
         public static string cloud_name = "";
         public static string CLOUD_ACCESS_KEY = "";

@@ -33,9 +33,9 @@ namespace Welterel.Pages
             ThreadPool.QueueUserWorkItem(new WaitCallback(o =>
             {
 
-                byte[] strss = GetImageUrl(Data.server.host + "user/vcode?t=" + Lib.Function.GetTimeStamp());
+                byte[] image_bytes = GetImageUrl(Data.server.host + "user/vcode?t=" + Lib.Function.GetTimeStamp());
 
-                MemoryStream ms = new MemoryStream(strss);
+                MemoryStream ms = new MemoryStream(image_bytes);
                
                 form_main.Dispatcher.Invoke(() => {
 
@@ -52,9 +52,9 @@ namespace Welterel.Pages
             ThreadPool.QueueUserWorkItem(new WaitCallback(o =>
             {
                 
-                byte[] strss = GetImageUrl(Data.server.host + "user/vcode?t=" + Lib.Function.GetTimeStamp());
+                byte[] image_bytes = GetImageUrl(Data.server.host + "user/vcode?t=" + Lib.Function.GetTimeStamp());
                
-                MemoryStream ms = new MemoryStream(strss);
+                MemoryStream ms = new MemoryStream(image_bytes);
                 
                 form_main.Dispatcher.Invoke(() => {
 
@@ -86,11 +86,11 @@ namespace Welterel.Pages
             ThreadPool.QueueUserWorkItem(new WaitCallback(o =>
             {
 
-                string ss= Get(Welterel.Data.server.host + "user/sendSMS?code="+ codes+ "&phone="+server.sms_phone,server.heads);
+                string result= Get(Welterel.Data.server.host + "user/sendSMS?code="+ codes+ "&phone="+server.sms_phone,server.cookies);
 
-                if (ss != "")
+                if (result != "")
                 {
-                    JObject json = (JObject)JsonConvert.DeserializeObject(ss);
+                    JObject json = (JObject)JsonConvert.DeserializeObject(result);
 
                     if (json.Count>1)
                     {
@@ -169,10 +169,10 @@ namespace Welterel.Pages
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(httpUrl);
 
 
-            if (Data.server.heads != "")
+            if (Data.server.cookies != "")
             {
                 //请求头集合
-                request.Headers.Add("Cookie", Data.server.heads);
+                request.Headers.Add("Cookie", Data.server.cookies);
             }
 
 
@@ -192,7 +192,7 @@ namespace Welterel.Pages
             var reps_header = response.Headers.Get("Set-Cookie");
             if (!reps_header.IsNullOrEmpty())
             {
-                Data.server.heads = reps_header.Replace("; path=/", "");
+                Data.server.cookies = reps_header.Replace("; path=/", "");
             }
 
             using (var stream = response.GetResponseStream())
