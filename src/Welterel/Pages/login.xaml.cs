@@ -24,7 +24,7 @@ namespace Welterel.Pages
     public partial class login : UserControl
     {
         public static login form_main;
-        public bool alreadly_user = false;
+        public bool already_user = false;
         public login()
         {
             InitializeComponent();
@@ -38,7 +38,7 @@ namespace Welterel.Pages
                 
                 if (info.ContainsKey("username"))
                 {
-                    this.alreadly_user = true;
+                    this.already_user = true;
                     this.usernames.Text = info["username"];
 
                     if (info.ContainsKey("password"))
@@ -82,18 +82,18 @@ namespace Welterel.Pages
                     Dictionary<string, string> querys = new Dictionary<string, string>();
                     querys.Add("username", username);
                     querys.Add("password", password);
-                    string code = Tool.Post(Data.server.host + "user/login", querys);
+                    string result = Tool.Post(Data.server.host + "user/login", querys);
                     
                     MainWindow.form_main.Dispatcher.Invoke(() => {
                         MainWindow.common.Close();
                     });
-                    if (code != "")
+                    if (result != "")
                     {
-                        code = Tool.DesDecrypt(code, Tool.GetKeyMd5Hash(Lib.Function.keys));
+                        result = Tool.DesDecrypt(result, Tool.GetKeyMd5Hash(Lib.Function.keys));
                         JObject info = null;
                         try
                         {
-                            info = (JObject)JsonConvert.DeserializeObject(Tool.Base64Decode(code));
+                            info = (JObject)JsonConvert.DeserializeObject(Tool.Base64Decode(result));
                         }
                         catch (System.Exception ex)
                         {
@@ -130,8 +130,8 @@ namespace Welterel.Pages
                             //保存本地登陆状态
                             File.WriteAllText("Token", info["token"].ToString());
                             
-                            Thread thread2 = new Thread(new Lib.Clients().go_online);
-                            thread2.Start();  //开始线程
+                            Thread online_thread = new Thread(new Lib.Clients().go_online);
+                            online_thread.Start();  //开始线程
                             //云盘
                             JArray setting = (JArray)info["setting"];
                             foreach (JToken set in setting)
@@ -282,7 +282,7 @@ namespace Welterel.Pages
                             form_main.Dispatcher.Invoke(() => {
                                 if (this.save_password.IsChecked == true)
                                 {
-                                    if (this.alreadly_user)
+                                    if (this.already_user)
                                     {
                                         model.update_user_password(username, password);
                                     }
@@ -293,7 +293,7 @@ namespace Welterel.Pages
                                 }
                                 else
                                 {
-                                    if (this.alreadly_user)
+                                    if (this.already_user)
                                     {
                                         model.update_user_password(username, "");
                                     }
