@@ -45,7 +45,7 @@ namespace Lib {
                             Pages.download.form_main.Dispatcher.Invoke(() => {
                                 finfo.fullpath = localFilePath;
                                 int id = ++Pages.download.last_id;
-                                Pages.download.custdata.Add(new Pages.download.Customer { filename = finfo.filename, speed="0KB/S", provalue=0 , provmax = 100,status1 = "取消",status2=true ,icon1 ="&#xf057;",FileItem=finfo,Id = id });
+                                Pages.download.custdata.Add(new Pages.download.Customer { filename = finfo.filename, speed="0KB/S", provalue=0 , provmax = 100,status1 = "取消",is_run=true ,icon1 ="&#xf057;",FileItem=finfo,Id = id });
                                 ThreadPool.QueueUserWorkItem((o) => {
                                     DownloadFile(id, finfo.url, localFilePath);
                                 });
@@ -121,7 +121,7 @@ namespace Lib {
                                     Pages.download.form_main.Dispatcher.Invoke(() => {
                                         finfo.fullpath = localFilePath;
                                         int id = ++Pages.download.last_id;
-                                        Pages.download.custdata.Add(new Pages.download.Customer { filename = finfo.filename, speed = "0KB/S", provalue = 0, provmax = 100, status1 = "取消", status2 = true, icon1 = "&#xf057;", FileItem = finfo, Id = id });
+                                        Pages.download.custdata.Add(new Pages.download.Customer { filename = finfo.filename, speed = "0KB/S", provalue = 0, provmax = 100, status1 = "取消", is_run = true, icon1 = "&#xf057;", FileItem = finfo, Id = id });
                                         ThreadPool.QueueUserWorkItem((o) => {
                                             DownloadFile(id, url, localFilePath);
                                 });
@@ -418,7 +418,7 @@ namespace Lib {
                 int osize = st.Read(by, 0, (int)by.Length);
                 System.Timers.Timer timer1 = new System.Timers.Timer();
                 timer1.Elapsed += new ElapsedEventHandler((obj, eventArg) => {
-                    if (!row.status2)
+                    if (!row.is_run)
                     {
                         timer1.Stop();
                         timer1.Dispose();
@@ -437,7 +437,7 @@ namespace Lib {
                 timer1.Start();
                 while (osize > 0)
                 {
-                    if (!row.status2)
+                    if (!row.is_run)
                     {
                         //退出
                         try

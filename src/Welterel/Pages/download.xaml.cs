@@ -28,12 +28,12 @@ namespace Welterel.Pages
         {
             Button btn = (Button)sender;
             Console.WriteLine(btn.Content);
-            Data.file_item files = (Data.file_item)btn.Tag;
+            Data.file_item file = (Data.file_item)btn.Tag;
             if (btn.Content.ToString() == "目录")
             {
-                if (File.Exists(files.fullpath))
+                if (File.Exists(file.fullpath))
                 {
-                    Process.Start("Explorer", "/select," + files.fullpath);
+                    Process.Start("Explorer", "/select," + file.fullpath);
                 }
                 else
                 {
@@ -46,7 +46,7 @@ namespace Welterel.Pages
                 {
                     int id = int.Parse(btn.MinHeight.ToString());
                     Console.WriteLine("取消下载,Id:" + id.ToString());
-                    custdata.First(c => c.Id == id).status2 = false;
+                    custdata.First(c => c.Id == id).is_run = false;
                 }
                 catch (Exception e1)
                 {
@@ -64,7 +64,7 @@ namespace Welterel.Pages
             public int provmax { get; set; }
             public Data.file_item FileItem { get; set; }
             public int Id { get; set; }
-            public bool status2 { get; set; }
+            public bool is_run { get; set; }
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -66,12 +66,12 @@ namespace Welterel.Pages
 
             if (File.Exists(download_path))
             {
-                    bool b2 = MessageBoxX.Show("该目录下已有同名文件,继续下载将会覆盖,是否继续?", "提示", form_main, System.Windows.MessageBoxButton.YesNo, new Panuon.UI.Silver.Core.MessageBoxXConfigurations
+                    bool overwrite = MessageBoxX.Show("该目录下已有同名文件,继续下载将会覆盖,是否继续?", "提示", form_main, System.Windows.MessageBoxButton.YesNo, new Panuon.UI.Silver.Core.MessageBoxXConfigurations
                     {
                      MessageBoxIcon= Panuon.UI.Silver.MessageBoxIcon.Question,
                      DefaultButton= Panuon.UI.Silver.DefaultButton.Button2
                     }) ==  System.Windows.MessageBoxResult.Yes;
-                    if (!b2) return;
+                    if (!overwrite) return;
                 File.Delete(download_path);
             }
 
@@ -83,7 +83,7 @@ namespace Welterel.Pages
 
 
                 int id = ++last_id;
-                custdata.Add(new Customer() { filename=filenames,speed="0KB/S",provalue=0,provmax=100,status1="取消",status2=true,icon1="&#xf057;",FileItem= file_Item, Id = id });
+                custdata.Add(new Customer() { filename=filenames,speed="0KB/S",provalue=0,provmax=100,status1="取消",is_run=true,icon1="&#xf057;",FileItem= file_Item, Id = id });
 
                 ThreadPool.QueueUserWorkItem(new WaitCallback(o => { 
                 
