@@ -169,7 +169,7 @@ namespace Welterel.Pages
                     if (File.Exists("Token"))
                     {
                         string token = File.ReadAllText("Token");
-                        string rer = Lib.Tool.Get(Data.server.host + "user/loginout?token=" + token);
+                        Lib.Tool.Get(Data.server.host + "user/loginout?token=" + token);
                         File.Delete("Token");
                     }
                     MainWindow.form_main.Status_Text("尚未登录", Colors.Silver);
@@ -250,8 +250,8 @@ namespace Welterel.Pages
         private void Button_Click_2(object sender, RoutedEventArgs e)
         {
             string old = this.old.Password;
-            string newp = this.NewPassword.Password;
-            string newp1 = this.ConfirmPassword.Password;
+            string new_password = this.NewPassword.Password;
+            string confirm_password = this.ConfirmPassword.Password;
             if (old == "")
             {
                 MainWindow.form_main.Dispatcher.Invoke(() =>
@@ -264,7 +264,7 @@ namespace Welterel.Pages
                 });
                 return;
             }
-            if (newp == "")
+            if (new_password == "")
             {
                 MainWindow.form_main.Dispatcher.Invoke(() =>
                 {
@@ -276,7 +276,7 @@ namespace Welterel.Pages
                 });
                 return;
             }
-            if (newp != newp1)
+            if (new_password != confirm_password)
             {
                 MainWindow.form_main.Dispatcher.Invoke(() =>
                 {
@@ -291,7 +291,7 @@ namespace Welterel.Pages
             Dictionary<string, string> values = new Dictionary<string, string> {
                 { "token", Data.server.token},
                 { "old",old},
-                { "new",newp}
+                { "new",new_password}
             };
             ThreadPool.QueueUserWorkItem(o =>
             {
