@@ -103,7 +103,7 @@ namespace Welterel.Data
     {
         public string file { get; set; }
         public string full { get; set; }
-        public string has { get; set; }
+        public string hash { get; set; }
         public string types { get; set; }
         public string size { get; set; }
     }

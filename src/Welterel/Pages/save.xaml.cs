@@ -24,7 +24,7 @@ namespace Welterel.Pages
 
         public class Customer
         {
-            public string has { get; set; }
+            public string hash { get; set; }
             public string filename { get; set; }
             public string size { get; set; }
             public Data.cloud_file info { get; set; }
