@@ -19,7 +19,7 @@ namespace Welterel
         public static string version = "1.0.0";
         public static bool is_check = false;
         public static bool show_share = false;
-        public static PendingHandler common;
+        public static PendingHandler pending;
 
         public MainWindow()
         {

@@ -89,7 +89,7 @@ namespace Welterel.Pages
                 {
                     MainWindow.form_main.Dispatcher.Invoke(delegate()
                     {
-                        MainWindow.common = PendingBox.Show("正在处理中...", "请耐心等待", false, MainWindow.form_main);
+                        MainWindow.pending = PendingBox.Show("正在处理中...", "请耐心等待", false, MainWindow.form_main);
                     });
                     Dictionary<string, string> dictionary = new Dictionary<string, string>();
                     dictionary.Add("phone", phoneText);
@@ -99,7 +99,7 @@ namespace Welterel.Pages
                     Console.WriteLine(server.host + "user/getpassword");
                     MainWindow.form_main.Dispatcher.Invoke(delegate()
                     {
-                        MainWindow.common.Close();
+                        MainWindow.pending.Close();
                     });
                     if (!Extension.IsNullOrEmpty(response))
                     {

@@ -77,7 +77,7 @@ namespace Welterel.Pages
             {
                 ThreadPool.QueueUserWorkItem(new WaitCallback((object o) => {
                     MainWindow.form_main.Dispatcher.Invoke(() => {
-                        MainWindow.common = Panuon.UI.Silver.PendingBox.Show("正在登陆中...", "请耐心等待", false, MainWindow.form_main);
+                        MainWindow.pending = Panuon.UI.Silver.PendingBox.Show("正在登陆中...", "请耐心等待", false, MainWindow.form_main);
                     });
                     Dictionary<string, string> querys = new Dictionary<string, string>();
                     querys.Add("username", username);
@@ -85,7 +85,7 @@ namespace Welterel.Pages
                     string result = Tool.Post(Data.server.host + "user/login", querys);
                     
                     MainWindow.form_main.Dispatcher.Invoke(() => {
-                        MainWindow.common.Close();
+                        MainWindow.pending.Close();
                     });
                     if (result != "")
                     {

@@ -93,7 +93,7 @@ namespace Welterel.Pages
                 {
                     MainWindow.form_main.Dispatcher.Invoke(delegate()
                     {
-                        MainWindow.common = PendingBox.Show("正在注册中...", "请耐心等待", false, MainWindow.form_main);
+                        MainWindow.pending = PendingBox.Show("正在注册中...", "请耐心等待", false, MainWindow.form_main);
                     });
                     Dictionary<string, string> dictionary = new Dictionary<string, string>();
                     dictionary.Add("username", username);
@@ -103,7 +103,7 @@ namespace Welterel.Pages
                     string response = Tool.Post(server.host + "user/reg", dictionary);
                     MainWindow.form_main.Dispatcher.Invoke(delegate()
                     {
-                        MainWindow.common.Close();
+                        MainWindow.pending.Close();
                     });
                     if (!Extension.IsNullOrEmpty(response))
                     {
