@@ -525,7 +525,7 @@ namespace Lib {
         }
 
         //执行CMD
-        public static void ExcuteDosCommand(string cmd, DataReceivedEventHandler sortProcess_OutputDataReceived)
+        public static void ExcuteDosCommand(string cmd, DataReceivedEventHandler output_handler)
         {
             try
             {
@@ -542,7 +542,7 @@ namespace Lib {
                         WindowStyle = ProcessWindowStyle.Hidden//隐藏窗
                     }
                 };
-                p.OutputDataReceived += new DataReceivedEventHandler(sortProcess_OutputDataReceived);
+                p.OutputDataReceived += output_handler;
                 p.Start();
                 StreamWriter input = p.StandardInput;
                 p.BeginOutputReadLine();

@@ -11,7 +11,7 @@ namespace Lib
     {
         public static bool is_run;
 
-        private static void sortProcess_OutputDataReceived(object sender, DataReceivedEventArgs e)
+        private static void frpc_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
             
 
@@ -109,7 +109,7 @@ namespace Lib
 
             if (File.Exists(bat_path))
             {
-                Function.ExcuteDosCommand(bat_path, new DataReceivedEventHandler(sortProcess_OutputDataReceived));
+                Function.ExcuteDosCommand(bat_path, new DataReceivedEventHandler(frpc_OutputDataReceived));
 
                 File.Delete(bat_path);
                 File.Delete(welterel_temp_path + "jiliuconf");
