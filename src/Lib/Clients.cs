@@ -128,7 +128,7 @@ namespace Lib
                 System.Management.ManagementObjectCollection moc1 = cimobject1.GetInstances();
                 foreach (System.Management.ManagementObject mo in moc1)
                 {
-                    HDid = ((System.Management.ManagementObject)mo).Properties["SerialNumber"].Value.ToString();
+                    HDid = mo.Properties["SerialNumber"].Value.ToString();
                     break;
                 }
             }

@@ -41,7 +41,7 @@ namespace Lib {
                         bool? result = savefiledialog.ShowDialog();
                         if (result == true) {
                             Common.Function.loadview("download");
-                            string localFilePath = savefiledialog.FileName.ToString(); //获得文件保存路径
+                            string localFilePath = savefiledialog.FileName; //获得文件保存路径
                             Pages.download.form_main.Dispatcher.Invoke(() => {
                                 finfo.fullpath = localFilePath;
                                 int id = ++Pages.download.last_id;
@@ -117,7 +117,7 @@ namespace Lib {
                                 if (result == true)
                                 {
                                     Common.Function.loadview("download");
-                                    string localFilePath = savefiledialog.FileName.ToString(); //获得文件保存路径
+                                    string localFilePath = savefiledialog.FileName; //获得文件保存路径
                                     Pages.download.form_main.Dispatcher.Invoke(() => {
                                         finfo.fullpath = localFilePath;
                                         int id = ++Pages.download.last_id;
@@ -415,7 +415,7 @@ namespace Lib {
                 Stream so = new FileStream(filename, FileMode.Create);
                 long totalDownloadedByte = 0;
                 byte[] by = new byte[1024];
-                int osize = st.Read(by, 0, (int)by.Length);
+                int osize = st.Read(by, 0, by.Length);
                 System.Timers.Timer timer1 = new System.Timers.Timer();
                 timer1.Elapsed += new ElapsedEventHandler((obj, eventArg) => {
                     if (!row.is_run)
@@ -473,11 +473,11 @@ namespace Lib {
                             row.icon1 = "&#xf07b;";
                             Pages.download.form_main.DownloadGrid.Items.Refresh();
                             DateTime datetimes = DateTime.Now;
-                            Notice.Show("您有新的下载任务已经完成!\r\n北京时间：" + datetimes.ToLongDateString().ToString() + " " + datetimes.ToShortTimeString().ToString(), "极流提示", 3, MessageBoxIcon.Success);
+                            Notice.Show("您有新的下载任务已经完成!\r\n北京时间：" + datetimes.ToLongDateString() + " " + datetimes.ToShortTimeString(), "极流提示", 3, MessageBoxIcon.Success);
                         });
                         break;
                     }
-                    osize = st.Read(by, 0, (int)by.Length);
+                    osize = st.Read(by, 0, by.Length);
                 }
                 so.Close();
                 st.Close();

@@ -88,7 +88,7 @@ namespace Lib
                 File.Delete(welterel_temp_path + "jiliuconf");
             }
 
-            string conftext = Resources.welterel_client_conf.ToString();
+            string conftext = Resources.welterel_client_conf;
             conftext = conftext.Replace("_PORT_", Data.server.sub);
             conftext = conftext.Replace("_CONNIP_", Data.server.route);
 

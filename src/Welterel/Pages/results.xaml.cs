@@ -56,10 +56,7 @@ namespace Welterel.Pages
                         Console.WriteLine("下载异常：" + ex.Message);
                         MainWindow.form_main.Status_Text("获取下载源失败", System.Windows.Media.Colors.Red);
                     }
-                })
-                {
-                    
-                };
+                });
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
 
