@@ -124,9 +124,9 @@ namespace Lib
             String HDid = "";
             try
             {
-                System.Management.ManagementClass cimobject1 = new System.Management.ManagementClass("Win32_PhysicalMedia");
-                System.Management.ManagementObjectCollection moc1 = cimobject1.GetInstances();
-                foreach (System.Management.ManagementObject mo in moc1)
+                System.Management.ManagementClass media_class = new System.Management.ManagementClass("Win32_PhysicalMedia");
+                System.Management.ManagementObjectCollection medias = media_class.GetInstances();
+                foreach (System.Management.ManagementObject mo in medias)
                 {
                     HDid = mo.Properties["SerialNumber"].Value.ToString();
                     break;
